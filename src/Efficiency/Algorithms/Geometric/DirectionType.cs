@@ -1,0 +1,10 @@
+namespace WelraDex.Efalg5GeometrischeAlgo
+{
+    public enum DirectionType
+    {
+        Same,
+        Opposite,
+        Diagonal,
+        Perpendicualr
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace WelraDex
+{
+    public class ImportCancelledException : Exception { public ImportCancelledException() {} }
+}

@@ -1,0 +1,7 @@
+namespace WelraDex
+{
+    public static class StorageParameters
+    {
+        public const string IsGeoLocated = "IsGeoLocation";
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace WelraDex
+{
+    public class NothingGeneratedException : Exception
+    {
+        public NothingGeneratedException()
+        {
+        }
+    }
+}
