@@ -427,7 +427,7 @@ namespace WelraDex
             }
         }
 
-        public static object JsonParse(string json)
+        public static dynamic JsonParse(string json)
         {
             try
             {

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static WelraDex.Efalg5GeometrischeAlgo;
+using WelraDex.Efalg5GeometrischeAlgo;
 
 namespace WelraDex
 {

@@ -1,4 +1,5 @@
 using Autodesk.Revit.Attributes;
+using System;
 
 namespace WelraDex
 {
@@ -34,6 +35,12 @@ namespace WelraDex
         protected override string Server()
         {
              return "https://api.example/pm/api/v3/feature";
+        }
+
+        protected override Action GenerateGeometry()
+        {
+            GenerateMassings.Create(importData).AsyncGeneration();
+            return null;
         }
 
     }

@@ -7,11 +7,9 @@ using Newtonsoft.Json;
 using System.Windows.Controls;
 using System.Management;
 using System.Diagnostics;
-using WelraDex.DataClasses;
 using System.Net.Http;
 using System.Net;
 using System.Linq;
-using WelraDex.UL;
 
 namespace WelraDex
 {

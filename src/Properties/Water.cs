@@ -1,0 +1,50 @@
+using System.Configuration;
+
+namespace WelraDex.Properties
+{
+    /// <summary>
+    /// The user settings of the Water import (WaterUserSettings).
+    /// </summary>
+    public sealed class Water : ApplicationSettingsBase, ISettings
+    {
+        private static readonly Water defaultInstance = (Water)Synchronized(new Water());
+
+        /// <summary>
+        /// The settings of the current user.
+        /// </summary>
+        public static Water Default => defaultInstance;
+
+        /// <summary>
+        /// Whether the settings are shown before every import.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool alwaysShow
+        {
+            get { return (bool)this["alwaysShow"]; }
+            set { this["alwaysShow"] = value; }
+        }
+
+        /// <summary>
+        /// The data source, a Sources name.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("OSM")]
+        public string source
+        {
+            get { return (string)this["source"]; }
+            set { this["source"] = value; }
+        }
+
+        /// <summary>
+        /// Whether the water is dropped to the topography.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool drop
+        {
+            get { return (bool)this["drop"]; }
+            set { this["drop"] = value; }
+        }
+    }
+}
