@@ -66,7 +66,7 @@ namespace WelraDex
                 var d = D / N;
                 new_pts.Add(p0);
                 var p = p0;
-                while (p0.DistanceTo(p) <= D - d)
+                while (p0.DistanceTo(p) < D - 1.5 * d)
                 {
                     p = PointCalc(p, last_pt, d);
                     new_pts.Add(p);

@@ -56,7 +56,7 @@ namespace WelraDex
             Regex roofHeightRegex = new Regex("roof:height", RegexOptions.IgnoreCase);
             Regex roofAngleRegex = new Regex("roof:angle", RegexOptions.IgnoreCase);
             Regex roofDirectionRegex = new Regex("roof:direction", RegexOptions.IgnoreCase);
-            Regex levelRegex = new Regex("levels", RegexOptions.IgnoreCase);
+            Regex levelRegex = new Regex("levels$", RegexOptions.IgnoreCase);
             Regex heightRegex = new Regex("(?<!_)height$", RegexOptions.IgnoreCase);
             Regex colorRegex = new Regex("building:color", RegexOptions.IgnoreCase);
             Regex colourRegex = new Regex("building:colour", RegexOptions.IgnoreCase);
