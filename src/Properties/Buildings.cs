@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Buildings import (BuildingsUserSettings, BuildingData). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Buildings : ApplicationSettingsBase, ISettings
+    public sealed class Buildings : UserSettings<Buildings>
     {
-        private static readonly Buildings defaultInstance = (Buildings)Synchronized(new Buildings());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Buildings Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

@@ -6,26 +6,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Imagery import (ImageryUserSettings, StaticMapProvider, AerialImporter).
     /// </summary>
-    public sealed class Imagery : ApplicationSettingsBase, ISettings
+    public sealed class Imagery : UserSettings<Imagery>
     {
-        private static readonly Imagery defaultInstance = (Imagery)Synchronized(new Imagery());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Imagery Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The imagery source, a Sources name.
         /// </summary>

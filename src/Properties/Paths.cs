@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Paths import (PathsUserSettings, PathData). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Paths : ApplicationSettingsBase, ISettings
+    public sealed class Paths : UserSettings<Paths>
     {
-        private static readonly Paths defaultInstance = (Paths)Synchronized(new Paths());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Paths Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

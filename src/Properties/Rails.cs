@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Rails import (RailsUserSettings, DataProvider).
     /// </summary>
-    public sealed class Rails : ApplicationSettingsBase, ISettings
+    public sealed class Rails : UserSettings<Rails>
     {
-        private static readonly Rails defaultInstance = (Rails)Synchronized(new Rails());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Rails Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Roads import (RoadsUserSettings, RoadData). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Roads : ApplicationSettingsBase, ISettings
+    public sealed class Roads : UserSettings<Roads>
     {
-        private static readonly Roads defaultInstance = (Roads)Synchronized(new Roads());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Roads Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the SmartSite import (SmartSiteUserSettings).
     /// </summary>
-    public sealed class SmartSite : ApplicationSettingsBase, ISettings
+    public sealed class SmartSite : UserSettings<SmartSite>
     {
-        private static readonly SmartSite defaultInstance = (SmartSite)Synchronized(new SmartSite());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static SmartSite Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

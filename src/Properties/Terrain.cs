@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Terrain import (TerrainUserSettings, DataProvider, CesiumTerrain). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Terrain : ApplicationSettingsBase, ISettings
+    public sealed class Terrain : UserSettings<Terrain>
     {
-        private static readonly Terrain defaultInstance = (Terrain)Synchronized(new Terrain());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Terrain Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The terrain source, a Sources name.
         /// </summary>

@@ -6,26 +6,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Trees import (TreesUserSettings, TreeData, GenerateNodeTreeGeometry). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Trees : ApplicationSettingsBase, ISettings
+    public sealed class Trees : UserSettings<Trees>
     {
-        private static readonly Trees defaultInstance = (Trees)Synchronized(new Trees());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Trees Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>

@@ -5,26 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Water import (WaterUserSettings).
     /// </summary>
-    public sealed class Water : ApplicationSettingsBase, ISettings
+    public sealed class Water : UserSettings<Water>
     {
-        private static readonly Water defaultInstance = (Water)Synchronized(new Water());
-
-        /// <summary>
-        /// The settings of the current user.
-        /// </summary>
-        public static Water Default => defaultInstance;
-
-        /// <summary>
-        /// Whether the settings are shown before every import.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool alwaysShow
-        {
-            get { return (bool)this["alwaysShow"]; }
-            set { this["alwaysShow"] = value; }
-        }
-
         /// <summary>
         /// The data source, a Sources name.
         /// </summary>
