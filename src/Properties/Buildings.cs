@@ -5,30 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Buildings import (BuildingsUserSettings, BuildingData). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Buildings : UserSettings<Buildings>
+    public sealed class Buildings : FeatureSettings<Buildings>
     {
-        /// <summary>
-        /// The data source, a Sources name.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("OSM")]
-        public string source
-        {
-            get { return (string)this["source"]; }
-            set { this["source"] = value; }
-        }
-
-        /// <summary>
-        /// Whether the buildings are dropped to the topography.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool drop
-        {
-            get { return (bool)this["drop"]; }
-            set { this["drop"] = value; }
-        }
-
         /// <summary>
         /// Whether the buildings are extruded to their height (3D) or drawn flat.
         /// </summary>

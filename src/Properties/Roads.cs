@@ -5,30 +5,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Roads import (RoadsUserSettings, RoadData). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Roads : UserSettings<Roads>
+    public sealed class Roads : FeatureSettings<Roads>
     {
-        /// <summary>
-        /// The data source, a Sources name.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("OSM")]
-        public string source
-        {
-            get { return (string)this["source"]; }
-            set { this["source"] = value; }
-        }
-
-        /// <summary>
-        /// Whether the roads are dropped to the topography.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool drop
-        {
-            get { return (bool)this["drop"]; }
-            set { this["drop"] = value; }
-        }
-
         /// <summary>
         /// Whether extra road detail is imported.
         /// </summary>

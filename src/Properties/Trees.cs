@@ -6,30 +6,8 @@ namespace WelraDex.Properties
     /// <summary>
     /// The user settings of the Trees import (TreesUserSettings, TreeData, GenerateNodeTreeGeometry). Lengths are kept in internal units (decimal feet).
     /// </summary>
-    public sealed class Trees : UserSettings<Trees>
+    public sealed class Trees : FeatureSettings<Trees>
     {
-        /// <summary>
-        /// The data source, a Sources name.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("OSM")]
-        public string source
-        {
-            get { return (string)this["source"]; }
-            set { this["source"] = value; }
-        }
-
-        /// <summary>
-        /// Whether the trees are dropped to the topography.
-        /// </summary>
-        [UserScopedSetting]
-        [DefaultSettingValue("True")]
-        public bool drop
-        {
-            get { return (bool)this["drop"]; }
-            set { this["drop"] = value; }
-        }
-
         /// <summary>
         /// The tree family (.rfa) the user chose; the shipped tree family when none is set.
         /// </summary>
