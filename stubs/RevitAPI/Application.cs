@@ -31,8 +31,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         public double ShortCurveTolerance => ShortCurveToleranceValue;
 
-        public string VersionNumber => "2024";
-
         /// <summary>The open documents, in the order they were made.</summary>
         public DocumentSet Documents => new DocumentSet(documents);
 

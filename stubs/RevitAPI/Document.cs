@@ -21,8 +21,6 @@ namespace Autodesk.Revit.DB
 
         public long Value { get; }
 
-        public int IntegerValue => (int)Value;
-
         public bool Equals(ElementId other) => !(other is null) && other.Value == Value;
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => Value.GetHashCode();
@@ -394,8 +392,6 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-        public IList<Element> ToElements() => this.ToList();
-        public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
         public Element FirstElement() => this.FirstOrDefault();
 
         public IEnumerator<Element> GetEnumerator()

@@ -285,15 +285,10 @@ namespace Autodesk.Revit.DB
     /// <summary>A group of elements.</summary>
     public class Group : Element
     {
-        private readonly List<ElementId> members;
-
-        internal Group(ICollection<ElementId> members)
+        internal Group()
         {
-            this.members = members.ToList();
             Name = "Group";
         }
-
-        public IList<ElementId> GetMemberIds() => members.ToList();
     }
 
     /// <summary>A view.</summary>
@@ -377,19 +372,15 @@ namespace Autodesk.Revit.DB
         All = 5
     }
 
-    /// <summary>A hit of a ReferenceIntersector: the element and how far along the ray.</summary>
+    /// <summary>A hit of a ReferenceIntersector: how far along the ray.</summary>
     public class ReferenceWithContext
     {
-        private readonly Reference reference;
-
-        internal ReferenceWithContext(Reference reference, double proximity)
+        internal ReferenceWithContext(double proximity)
         {
-            this.reference = reference;
             Proximity = proximity;
         }
 
         public double Proximity { get; }
-        public Reference GetReference() => reference;
     }
 
     /// <summary>
@@ -431,7 +422,7 @@ namespace Autodesk.Revit.DB
                 XYZ nearest = TopoPoints.Of(surface).OrderBy(p => (p.X - origin.X) * (p.X - origin.X) + (p.Y - origin.Y) * (p.Y - origin.Y)).First();
                 double proximity = (nearest.Z - origin.Z) / dir.Z;
                 if (proximity >= 0)
-                    results.Add(new ReferenceWithContext(new Reference(element), proximity));
+                    results.Add(new ReferenceWithContext(proximity));
             }
 
             return results;

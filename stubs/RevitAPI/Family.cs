@@ -120,7 +120,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<FamilyParameter> parameters = new List<FamilyParameter>();
         private readonly List<FamilyType> types = new List<FamilyType>();
-        private readonly Dictionary<Parameter, FamilyParameter> associations = new Dictionary<Parameter, FamilyParameter>();
 
         internal FamilyManager(Document document)
         {
@@ -176,19 +175,10 @@ namespace Autodesk.Revit.DB
             if (elementParameter == null)
                 throw new System.ArgumentNullException(nameof(elementParameter));
             if (familyParameter == null)
-            {
-                associations.Remove(elementParameter);
                 return;
-            }
 
             if (familyParameter.StorageType != elementParameter.StorageType)
                 throw new Exceptions.ArgumentException("The family parameter " + familyParameter.Definition.Name + " cannot drive the parameter " + elementParameter.Definition.Name + ".");
-            associations[elementParameter] = familyParameter;
-        }
-
-        public FamilyParameter GetAssociatedFamilyParameter(Parameter elementParameter)
-        {
-            return associations.TryGetValue(elementParameter, out FamilyParameter familyParameter) ? familyParameter : null;
         }
     }
 
@@ -259,7 +249,6 @@ namespace Autodesk.Revit.DB
         public CurveArrArray TopProfile { get; }
         public CurveArrArray BottomProfile { get; }
         public double TopOffset { get; }
-        public double BottomOffset { get; }
     }
 
     /// <summary>A profile revolved about an axis from StartAngle to EndAngle.</summary>
@@ -436,7 +425,7 @@ namespace Autodesk.Revit.Creation
             return dataList.Select(d => NewFamilyInstance(d.Location, d.Symbol, d.StructuralType).Id).ToList();
         }
 
-        public Group NewGroup(ICollection<ElementId> elementIds) => Document.AddElement(new Group(elementIds));
+        public Group NewGroup(ICollection<ElementId> elementIds) => Document.AddElement(new Group());
 
         /// <summary>The curve is drawn in the document's "Lines" style.</summary>
         public ModelCurve NewModelCurve(Curve geometryCurve, SketchPlane sketchPlane)

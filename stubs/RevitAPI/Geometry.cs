@@ -102,7 +102,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A bounded curve.</summary>
     public abstract class Curve : GeometryObject
     {
-        public bool IsBound => true;
         public abstract double Length { get; }
         public abstract XYZ GetEndPoint(int index);
         public abstract Curve CreateReversed();
@@ -241,6 +240,7 @@ namespace Autodesk.Revit.DB
         public XYZ XDirection { get; }
         public XYZ YDirection { get; }
         public XYZ Normal => XDirection.CrossProduct(YDirection);
+
         public override double Length => Radius * (endAngle - startAngle);
 
         public override XYZ GetEndPoint(int index)

@@ -233,11 +233,10 @@ namespace Autodesk.Revit.DB.Architecture
         private readonly List<XYZ> points;
         private readonly ElementId subRegionHostId;
 
-        internal TopographySurface(IEnumerable<XYZ> points, ElementId subRegionHostId, IList<CurveLoop> boundary)
+        internal TopographySurface(IEnumerable<XYZ> points, ElementId subRegionHostId)
         {
             this.points = points.ToList();
             this.subRegionHostId = subRegionHostId;
-            Boundary = boundary;
             AddBuiltIn(BuiltInParameter.MATERIAL_ID_PARAM, "Material", StorageType.ElementId, ElementId.InvalidElementId);
         }
 
@@ -245,10 +244,8 @@ namespace Autodesk.Revit.DB.Architecture
         {
             if (points.Count < 3)
                 throw new Exceptions.ArgumentException("A topography surface needs at least three points.");
-            return document.AddElement(new TopographySurface(points, null, null));
+            return document.AddElement(new TopographySurface(points, null));
         }
-
-        internal IList<CurveLoop> Boundary { get; }
 
         internal override ElementId HostElementId => subRegionHostId;
 
@@ -321,12 +318,11 @@ namespace Autodesk.Revit.DB.Architecture
             foreach (ElementId id in host.GetHostedSubRegionIds())
                 if (TopoPoints.Overlap(corners, ((TopographySurface)document.GetElement(id)).GetPoints()))
                     throw new Exceptions.InvalidOperationException("The given curve loops intersect with curve loops of existing Subregions hosted on the same Topography surface.");
-            return new SiteSubRegion(document.AddElement(new TopographySurface(corners, hostTopoSurfaceId, curveLoops)));
+            return new SiteSubRegion(document.AddElement(new TopographySurface(corners, hostTopoSurfaceId)));
         }
 
         public ElementId HostId => TopographySurface.HostElementId;
         public TopographySurface TopographySurface { get; }
-        public IList<CurveLoop> GetBoundary() => TopographySurface.Boundary.ToList();
 
         public void Dispose()
         {

@@ -134,14 +134,10 @@ namespace Autodesk.Revit.DB.Visual
             values = new[] { r, g, b, a };
         }
 
-        public Color GetValueAsColor() => new Color(ToByte(values[0]), ToByte(values[1]), ToByte(values[2]));
-
         public void SetValueAsColor(Color color)
         {
             values = new[] { color.Red / 255.0, color.Green / 255.0, color.Blue / 255.0, values[3] };
         }
-
-        private static byte ToByte(double value) => (byte)Math.Round(value * 255);
 
         internal override AssetProperty Copy()
         {
