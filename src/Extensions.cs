@@ -122,7 +122,7 @@ namespace WelraDex
             {
                 type = SpecTypeId.Length;
             }
-            double val = isInternalUnit ? value : value.ToInternalUnits (type);
+            double val = isInternalUnit ? value : value.ToInternalUnitsType (type);
             FormatValueOptions fOptions = new FormatValueOptions () { AppendUnitSymbol = true };
             string strVal = UnitFormatUtils.Format (App.Units, type, val, false, fOptions);
             return strVal;
@@ -284,14 +284,17 @@ namespace WelraDex
                         new XYZ(0.0, 1.0, 0.0),
                         new XYZ(0.0, 0.0, -1.0)
                     ));
-                    var view = GF.GetActiveUiView(App.UIApplication.ActiveUIDocument);
-                    view.ZoomToFit ();
                 }
 
                 t.Commit();
             }
 
             App.UIApplication.ActiveUIDocument.ActiveView = view3d;
+            if (fitToScreen)
+            {
+                var view = GF.GetActiveUiView(App.UIApplication.ActiveUIDocument);
+                view.ZoomToFit ();
+            }
             App.UIApplication.ActiveUIDocument.RefreshActiveView ();
         }
 

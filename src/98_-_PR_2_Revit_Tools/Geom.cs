@@ -256,6 +256,12 @@ namespace WelraDex
                 }
 
             }
+            // an open area that starts outside and ends inside: the crossing back to its start ends the last piece
+            if (index.Contains(0) && !index.Contains(points.Count - 1))
+            {
+                holder.AddRange(results[0]);
+                results.RemoveAt(0);
+            }
             if (holder.Count != 0)
                 results.Add(holder);
 

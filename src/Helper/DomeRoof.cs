@@ -20,7 +20,7 @@ namespace WelraDex
 
             var plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(center.X, center.Y, baseHeight));
 
-            var profile = Arc.Create(plane, radius, 0, Math.PI / 2);
+            var profile = Arc.Create(plane, radius, 0, Math.PI);
             var extend = Autodesk.Revit.DB.Line.CreateBound(new XYZ(center.X - radius, center.Y, baseHeight), new XYZ(center.X + radius, center.Y, baseHeight));
 
             var curve = new CurveArray();

@@ -72,6 +72,7 @@ namespace WelraDex
 
                     // Create a new family document from a family template file
                     memFamily = importData.uiApp.Application.NewFamilyDocument(Constants.FAMILY_TEMPLATE_FILE);
+                    memFamily.Close(false);
 
                     // new transaction to create fm items
                     using (Transaction t = new Transaction(importData.document, "Create New Family Document"))

@@ -91,7 +91,7 @@ namespace WelraDex
                     }
                     else
                     {
-                        if (direction.AlignedDirection(result2) == DirectionType.Same)
+                        if (direction.AlignedDirection(diagonal2) == DirectionType.Same)
                         {
                             dt = diagonal2.Perpendicular(false) / 2;
                             SetCutProfile(pts[3] + dt, pts[1] + dt);

@@ -16,6 +16,7 @@ namespace WelraDex
 
         Dictionary<string, string> ImageFormats = new Dictionary<string, string>(){
             {"ciode6t5k0081aqm7k06dod4v", "jpg"},
+            {"civcz7lxq00582imkp0x9pm5d", "jpg"},
             {"cinvyusn9001ib5nn4mzclslo", "png"},
             {"cinvzwtia001hb4nplxp8htn3", "png"},
             {"cis9un3vw00402yqngmmi6dk6", "jpg"}

@@ -192,6 +192,37 @@ namespace WelraDex.Tests
             IList<XYZ> corner = Assert.Single(Geom.TrimAreaToBBox(box, new List<XYZ>
                 { new XYZ(5, 5, 0), new XYZ(15, 5, 0), new XYZ(15, 15, 0), new XYZ(5, 15, 0), new XYZ(5, 5, 0) }));
             AssertPoints(new[] { new XYZ(5, 5, 0), new XYZ(10, 5, 0), new XYZ(10, 10, 0), new XYZ(5, 10, 0), new XYZ(5, 5, 0) }, corner);
+
+            // an open area (a relation's member way) from outside to inside is closed along the edge it crosses back over
+            IList<XYZ> open = Assert.Single(Geom.TrimAreaToBBox(box, new List<XYZ>
+                { new XYZ(15, -5, 0), new XYZ(15, 5, 0), new XYZ(5, 5, 0), new XYZ(5, -5, 0) }));
+            AssertPoints(new[] { new XYZ(10, 5, 0), new XYZ(5, 5, 0), new XYZ(5, -5, 0), new XYZ(10, -5, 0), new XYZ(10, 5, 0) }, open);
+        }
+
+        [Fact]
+        public void FamilyManager_PutsTheObjectPastTheMaximumInANewDocument_AndAbortClosesThem()
+        {
+            var app = new Autodesk.Revit.ApplicationServices.Application();
+            Document project = app.NewProjectDocument(UnitSystem.Imperial);
+            FM.Initialize(app, 1);
+            try
+            {
+                // the third object is past a maximum of 1: it starts a new document, which is kept
+                Document first = FM.GetFamilyDocument(true);
+                FM.GetFamilyDocument(true);
+                Document second = FM.GetFamilyDocument(true);
+                Assert.NotSame(first, second);
+                FM.Commit();
+                Assert.Equal(new[] { project, first, second }, app.Documents.Cast<Document>());
+
+                // an aborted import leaves no family document open
+                FM.Abort();
+                Assert.Equal(new[] { project }, app.Documents.Cast<Document>());
+            }
+            finally
+            {
+                FM.Abort();
+            }
         }
 
         [Fact]
@@ -304,6 +335,11 @@ namespace WelraDex.Tests
                     Line axis = (Line)revolution.Axis.GeometryCurve;
                     Assert.True(revolution.Sketch.SketchPlane.GetPlane().Origin.IsAlmostEqualTo(centre, Tol));
                     Assert.Equal(0, (centre - axis.Origin).CrossProduct(axis.Direction).GetLength(), 6);
+
+                    // its profile is one closed loop
+                    List<Curve> loop = revolution.Sketch.Profile.get_Item(0).Cast<Curve>().ToList();
+                    for (int i = 0; i < loop.Count; i++)
+                        Assert.True(loop[i].GetEndPoint(1).IsAlmostEqualTo(loop[(i + 1) % loop.Count].GetEndPoint(0), Tol), "open after curve " + i);
                 }
                 else
                 {
@@ -316,6 +352,15 @@ namespace WelraDex.Tests
                 }
                 if (solid is Extrusion extrusion)
                     Assert.Equal(depth, extrusion.EndOffset, 6);
+
+                // a pyramid's top corners lie on the side of their own base corners (no twist)
+                if (shape == "pyramidal")
+                {
+                    var blend = (Blend)solid;
+                    List<XYZ> bottom = Starts(blend.BottomProfile.get_Item(0)), peak = Starts(blend.TopProfile.get_Item(0));
+                    for (int i = 0; i < bottom.Count; i++)
+                        Assert.True(new XYZ(peak[i].X - 10, peak[i].Y - 5, 0).DotProduct(new XYZ(bottom[i].X - 10, bottom[i].Y - 5, 0)) > 0, "corner " + i);
+                }
 
                 // a skillion roof is cut by a void wedge across the whole roof, from the peak down to the wall top on
                 // the side roof:direction faces (no tag: north)

@@ -74,6 +74,21 @@ namespace WelraDex.Tests
             Assert.Equal(tiles, importer.TilesX);
             Assert.Equal(tiles, importer.TilesY);
 
+            // each Mapbox map names its cached tiles with its image format
+            string map = Properties.Imagery.Default.map;
+            try
+            {
+                foreach (string style in new[] { "Recent", "Vivid", "Street", "Terrain", "Premium" })
+                {
+                    Properties.Imagery.Default.map = style;
+                    Assert.Matches(@"\.(jpg|png)$", StaticMapProvider.Create(data).TileFileName(XYZ.Zero));
+                }
+            }
+            finally
+            {
+                Properties.Imagery.Default.map = map;
+            }
+
             string folder = Path.Combine(Path.GetTempPath(), "welradex-tiles-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.ApplicationServices;
+using System.Reflection;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using Newtonsoft.Json;
 using WelraDex.Properties;
 using Xunit;
@@ -31,6 +33,24 @@ namespace WelraDex.Tests
             double[] back = converter.LatLngFromPoint(point);
             Assert.Equal(lat, back[0], 9);
             Assert.Equal(lng, back[1], 9);
+        }
+
+        [Fact]
+        public void ToDisplayUnits_ShowsAValueGivenInDisplayUnitsAsTheSameValueInInternalUnits()
+        {
+            Document doc = NewProject();
+            PropertyInfo uiApplication = typeof(App).GetProperty(nameof(App.UIApplication));
+            object before = uiApplication.GetValue(null);
+            uiApplication.SetValue(null, new UIApplication(doc.Application));
+            try
+            {
+                const double feet = 3.5;
+                Assert.Equal(feet.ToDisplayUnits(), feet.FromInternalUnitsType().ToDisplayUnits(false));
+            }
+            finally
+            {
+                uiApplication.SetValue(null, before);
+            }
         }
 
         [Fact]

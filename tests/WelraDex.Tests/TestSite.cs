@@ -79,7 +79,7 @@ namespace WelraDex.Tests
 
         /// <summary>
         /// Runs the drawing of GenerateMassings.AsyncGeneration that runs without WPF (BeginImport) and
-        /// answers the family documents it drew into.
+        /// answers the family documents it drew into (closed again, as an aborted import closes them).
         /// </summary>
         public static IList<Document> Draw(ImportData data)
         {
@@ -88,13 +88,13 @@ namespace WelraDex.Tests
             {
                 typeof(GenerateMassings).GetMethod("BeginImport", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(massings, new object[] { data });
+                return data.uiApp.Application.Documents.Cast<Document>().Where(d => d.IsFamilyDocument).ToList();
             }
             finally
             {
                 FM.Abort();
                 ProgressHelper.Close();
             }
-            return data.uiApp.Application.Documents.Cast<Document>().Where(d => d.IsFamilyDocument).ToList();
         }
 
         /// <summary>

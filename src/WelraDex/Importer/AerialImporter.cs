@@ -68,6 +68,10 @@ namespace WelraDex
                 {
                     _deleteAllSubDivisions = false;
                 }
+                else
+                {
+                    throw new ImportCancelledException();
+                }
             }
 
             return result;

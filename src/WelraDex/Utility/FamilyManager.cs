@@ -187,6 +187,7 @@ namespace WelraDex
                     {
                         Commit();
                         currentFamilyDocument = AddFamilyDocument();
+                        numObjects++;
                     }
                 }
 
@@ -224,6 +225,7 @@ namespace WelraDex
                     {
                         FamilyDocuments.Remove(currentFamilyDocument);
                         activeTransaction.RollBack();
+                        currentFamilyDocument.Close(false);
                     }
                     else
                     {
@@ -249,6 +251,10 @@ namespace WelraDex
                     activeTransaction.Dispose();
                     activeTransaction = null;
                 }
+
+                // close the family documents: none of them is combined now
+                foreach (Document famDoc in FamilyDocuments)
+                    famDoc.Close(false);
             }
 
             public void CombineFamilyDocuments(Document document)

@@ -47,10 +47,10 @@ namespace WelraDex
             for (int i = 0; i < basePoints.Count - 1; i++)
             {
                 var p1 = basePoints[i];
-                var topPoint1 = center + new XYZ(center.X - p1.X, center.Y - p1.Y, 0).Normalize() * offset;
+                var topPoint1 = center + new XYZ(p1.X - center.X, p1.Y - center.Y, 0).Normalize() * offset;
 
                 var p2 = basePoints[i + 1];
-                var topPoint2 = center + new XYZ(center.X - p2.X, center.Y - p2.Y, 0).Normalize() * offset;
+                var topPoint2 = center + new XYZ(p2.X - center.X, p2.Y - center.Y, 0).Normalize() * offset;
 
                 var distance = topPoint1.DistanceTo(topPoint2);
                 if (distance < mintol)
