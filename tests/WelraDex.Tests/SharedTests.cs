@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Autodesk.Revit.ApplicationServices;
 using System.Reflection;
+using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
