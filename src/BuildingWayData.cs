@@ -23,8 +23,7 @@ namespace WelraDex
 
         public override Way Copy()
         {
-            BuildingWayData obj = new BuildingWayData(this);
-            return obj;
+            return new BuildingWayData(this);
         }
     }
 }

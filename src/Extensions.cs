@@ -124,8 +124,7 @@ namespace WelraDex
             }
             double val = isInternalUnit ? value : value.ToInternalUnitsType (type);
             FormatValueOptions fOptions = new FormatValueOptions () { AppendUnitSymbol = true };
-            string strVal = UnitFormatUtils.Format (App.Units, type, val, false, fOptions);
-            return strVal;
+            return UnitFormatUtils.Format (App.Units, type, val, false, fOptions);
         }
         
         /// <summary>
@@ -607,9 +606,7 @@ namespace WelraDex
             }
 
             var dummy = tTypes.First();
-            var copy = dummy.Duplicate(uniqueName);
-
-            return (ToposolidType)copy;
+            return (ToposolidType)dummy.Duplicate(uniqueName);
         }
 
         public static void AddPropertiesToMaterial(Document document, Material material, string imagePath, double imageWidth, double imageHeight, 
@@ -738,12 +735,10 @@ namespace WelraDex
         
         public static JavaScriptSerializer GetJavaScriptSerializer()
         {
-            var serializer = new JavaScriptSerializer
+            return new JavaScriptSerializer
             {
                 MaxJsonLength = int.MaxValue
             };
-
-            return serializer;
         }
     }
 }

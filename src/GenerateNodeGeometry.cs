@@ -26,7 +26,7 @@ namespace WelraDex
 
         protected virtual void ShowProgressBar(int? count = null)
         {
-            ProgressHelper.ShowProgress("Drawing Nodes", "{0} of {1} nodes generated.", (double)(count ?? nodes.Count), ProgressBar.Preference.Main);
+            ProgressHelper.ShowProgress("Drawing Nodes", "{0} of {1} nodes generated.", count ?? nodes.Count, ProgressBar.Preference.Main);
         }
 
         protected virtual void IncrementProgress()

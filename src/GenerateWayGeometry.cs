@@ -417,9 +417,7 @@ namespace WelraDex
             double width = dims[1];
 
             CurveArrArray rect = RectangleProfile(height, width);
-            SweepProfile profile = FM.GetFamilyDocument(false).Application.Create.NewCurveLoopsProfile(rect);
-
-            return profile;
+            return FM.GetFamilyDocument(false).Application.Create.NewCurveLoopsProfile(rect);
         }
 
         protected CurveArrArray RectangleProfile(double height, double width)

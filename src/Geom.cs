@@ -85,8 +85,7 @@ namespace WelraDex
             var startEndDistanceAngle = System.Math.Atan2(end_Y - start_Y, end_X - start_X);
             var x = start_X + distance * System.Math.Cos(startEndDistanceAngle);
             var y = start_Y + distance * System.Math.Sin(startEndDistanceAngle);
-            XYZ p = new XYZ(x, y, end.Z);
-            return p;
+            return new XYZ(x, y, end.Z);
         }
 
         public static List<XYZ> RemovePtsOutsidePoly(List<XYZ> pts, List<XYZ> poly, bool keepInside = true)
@@ -497,8 +496,7 @@ namespace WelraDex
                 var result = c.Intersect(line, out var results);
                 if (result == SetComparisonResult.Overlap)
                 {
-                    var intersection = results[0];
-                    return intersection.XYZPoint;
+                    return results[0].XYZPoint;
                 }
             }
             return null;

@@ -65,8 +65,7 @@ namespace WelraDex
 
         private static string GetLogFileName()
         {
-            var fileName = LOG_FILES + GF.GetTempFileName ("log-") + ".log";
-            return fileName;
+            return LOG_FILES + GF.GetTempFileName ("log-") + ".log";
         }
     }
 }

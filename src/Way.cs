@@ -49,8 +49,7 @@ namespace WelraDex
 
         public virtual Way Copy()
         {
-            Way newWay = new Way(this);
-            return newWay;
+            return new Way(this);
         }
     }
 }

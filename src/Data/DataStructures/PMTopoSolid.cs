@@ -105,9 +105,7 @@ namespace WelraDex.DataStructures
             }
 
             var doc = Element.Document;
-            var intersector = new ReferenceIntersector(ids, FindReferenceTarget.All, doc.Get3dView());
-
-            return intersector;
+            return new ReferenceIntersector(ids, FindReferenceTarget.All, doc.Get3dView());
         }
 
         /// <summary>

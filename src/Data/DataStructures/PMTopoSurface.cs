@@ -103,9 +103,7 @@ namespace WelraDex.DataStructures
 
 
             var doc = Element.Document;
-            var intersector = new ReferenceIntersector(ids, FindReferenceTarget.All, doc.Get3dView());
-
-            return intersector;
+            return new ReferenceIntersector(ids, FindReferenceTarget.All, doc.Get3dView());
         }
 
         public override void ValidateTopoForTerrainImport()

@@ -44,8 +44,7 @@ namespace WelraDex
 
         public override Way Copy()
         {
-            WaterWayData copy = new WaterWayData(this);
-            return copy;
+            return new WaterWayData(this);
         }
     }
 

@@ -32,8 +32,7 @@ namespace WelraDex
 
         public override Way Copy()
         {
-            var newWay = new PathWayData(this);
-            return newWay;
+            return new PathWayData(this);
         }
     }
 }

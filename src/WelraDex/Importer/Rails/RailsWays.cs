@@ -19,8 +19,7 @@ namespace WelraDex
 
         public override Way Copy()
         {
-            var newWay = new RailWayData(this);
-            return newWay;
+            return new RailWayData(this);
         }
     }
 }
