@@ -139,8 +139,8 @@ namespace WelraDex
             {
                 type = SpecTypeId.Length;
             }
-            var result = UnitFormatUtils.TryParse(App.Units, type, value, out double filter, out var error);
-            return result ? filter : -1;
+            var result = UnitFormatUtils.TryParse(App.Units, type, value, out double parsed, out var error);
+            return result ? parsed : -1;
         }
         
         /// <summary>
@@ -159,8 +159,8 @@ namespace WelraDex
             Units units = new Units (UnitSystem.Imperial);
             FormatOptions fo = new FormatOptions (fromUnit);
             units.SetFormatOptions (type, fo);
-            var result = UnitFormatUtils.TryParse(units, type, value, out double filter, out var error);
-            return result ? filter : -1;
+            var result = UnitFormatUtils.TryParse(units, type, value, out double parsed, out var error);
+            return result ? parsed : -1;
         }
 
         /// <summary>
@@ -222,9 +222,9 @@ namespace WelraDex
             FilteredElementCollector collector = new FilteredElementCollector(doc)
                                                 .OfClass(typeof (View3D));
 			
-            foreach ( View3D vfp in collector ) 
+            foreach ( View3D view3D in collector ) 
             {
-                if (!vfp.IsTemplate && !vfp.IsLocked && !vfp.IsSectionBoxActive && !vfp.CropBoxActive) return vfp;
+                if (!view3D.IsTemplate && !view3D.IsLocked && !view3D.IsSectionBoxActive && !view3D.CropBoxActive) return view3D;
             }
 
             return null;

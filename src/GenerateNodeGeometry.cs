@@ -13,7 +13,7 @@ namespace WelraDex
         /// <summary>
         /// The current node being drawn
         /// </summary>
-        protected Node cd;
+        protected Node currentNode;
 
         /// <summary>
         /// List of nodes to be drawn
@@ -74,14 +74,14 @@ namespace WelraDex
         /// <param name="nodeRef"></param>
         protected virtual void DrawNode(Node nodeRef)
         {
-            cd = nodeRef;
+            currentNode = nodeRef;
 
-            if (!cd.imported)
+            if (!currentNode.imported)
             {
                 ExtraInitialize();
 
-                XYZ pt = cd.hasPoint ? cd.point :
-                    siteConverter.PointFromLatLng(cd.lat, cd.lon);
+                XYZ pt = currentNode.hasPoint ? currentNode.point :
+                    siteConverter.PointFromLatLng(currentNode.lat, currentNode.lon);
 
                 if (importData.isMergeToSurface)
                     pt = FindPointOnTopo(pt);
@@ -92,7 +92,7 @@ namespace WelraDex
             	PlaceInstance(pt);
             }
             
-            cd.Created();
+            currentNode.Created();
         }
 
         /// <summary>

@@ -82,23 +82,23 @@ namespace WelraDex
 
         protected virtual void InitalizeParams(Document familyDocument)
         {
-            FamilyManager FM = familyDocument.FamilyManager;
+            FamilyManager familyManager = familyDocument.FamilyManager;
 
-            if (FM.CurrentType == null)
+            if (familyManager.CurrentType == null)
             {
-                FM.NewType(Enum.GetName(typeof(ImportType), importData.type));
-                ShowCenterlines = FM.AddParameter(FP_SHOW_CENTER_LINES, GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
-                FM.Set(ShowCenterlines, 0); // By default Show Center Lines is turned off
-                ShowSweeps = FM.AddParameter(FP_SHOW_SWEEP, GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
-                FM.Set(ShowSweeps, 1); // By default Show Sweeps is turned on
-                SetMaterial = FM.AddParameter(FP_SET_MATERIAL, GroupTypeId.Materials, SpecTypeId.Reference.Material, true);
-                FM.Set(SetMaterial, ElementId.InvalidElementId);
+                familyManager.NewType(Enum.GetName(typeof(ImportType), importData.type));
+                ShowCenterlines = familyManager.AddParameter(FP_SHOW_CENTER_LINES, GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
+                familyManager.Set(ShowCenterlines, 0); // By default Show Center Lines is turned off
+                ShowSweeps = familyManager.AddParameter(FP_SHOW_SWEEP, GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
+                familyManager.Set(ShowSweeps, 1); // By default Show Sweeps is turned on
+                SetMaterial = familyManager.AddParameter(FP_SET_MATERIAL, GroupTypeId.Materials, SpecTypeId.Reference.Material, true);
+                familyManager.Set(SetMaterial, ElementId.InvalidElementId);
             }
             else
             {
-                ShowCenterlines = FM.get_Parameter(FP_SHOW_CENTER_LINES);
-                ShowSweeps = FM.get_Parameter(FP_SHOW_SWEEP);
-                SetMaterial = FM.get_Parameter(FP_SET_MATERIAL);
+                ShowCenterlines = familyManager.get_Parameter(FP_SHOW_CENTER_LINES);
+                ShowSweeps = familyManager.get_Parameter(FP_SHOW_SWEEP);
+                SetMaterial = familyManager.get_Parameter(FP_SET_MATERIAL);
             }
         }
 
@@ -231,11 +231,11 @@ namespace WelraDex
                     var extrusion = CreateSolidExtrusion(curveList, sketchPlane, height, solid);
                     oArray.Append(extrusion);
 
-                    var extrusionES = extrusion.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
-                    FM.GetFamilyDocument(false).FamilyManager.AssociateElementParameterToFamilyParameter(extrusionES, SetMaterial);
+                    var materialParam = extrusion.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
+                    FM.GetFamilyDocument(false).FamilyManager.AssociateElementParameterToFamilyParameter(materialParam, SetMaterial);
 
                     if (material != null)
-                        extrusionES.Set(material.Id);
+                        materialParam.Set(material.Id);
                 }
 
                 OnAppendAdditionalGeometry?.Invoke(this, new AppendGeometryArgs(way, arrayCurve, points));

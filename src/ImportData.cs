@@ -92,13 +92,13 @@ namespace WelraDex
 
             LocationConverter converter = new LocationConverter(site);
 
-            double[] result2 = converter.LatLngFromPoint(minBounds);
-            double bottomLeftLat = result2[0];
-            double bottomLeftLng = result2[1];
+            double[] latLng = converter.LatLngFromPoint(minBounds);
+            double bottomLeftLat = latLng[0];
+            double bottomLeftLng = latLng[1];
 
-            result2 = converter.LatLngFromPoint(maxBounds);
-            double topRightLat = result2[0];
-            double topRightLng = result2[1];
+            latLng = converter.LatLngFromPoint(maxBounds);
+            double topRightLat = latLng[0];
+            double topRightLng = latLng[1];
 
             centerLat = (bottomLeftLat + topRightLat) / 2;
             centerLng = (bottomLeftLng + topRightLng) / 2;

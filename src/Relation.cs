@@ -110,20 +110,20 @@ namespace WelraDex
 
         private void InitializeMembers(Dictionary<string, object> element)
         {
-            foreach (var tag in (object[])element["members"])
+            foreach (var member in (object[])element["members"])
             {
-                if ((String)((Dictionary<string, object>)tag)["type"] == "way")
+                if ((String)((Dictionary<string, object>)member)["type"] == "way")
                 {
-                    this.wayMembers[Convert.ToInt64(((Dictionary<string, object>)tag)["ref"])] = new Dictionary<string, string>
+                    this.wayMembers[Convert.ToInt64(((Dictionary<string, object>)member)["ref"])] = new Dictionary<string, string>
                     {
-                        { "role", (String)((Dictionary<string, object>)tag)["role"] }, { "type", "way" }
+                        { "role", (String)((Dictionary<string, object>)member)["role"] }, { "type", "way" }
                     };
                 }
-                else if ((String)((Dictionary<string, object>)tag)["type"] == "relation")
+                else if ((String)((Dictionary<string, object>)member)["type"] == "relation")
                 {
-                    this.relMembers[Convert.ToInt64(((Dictionary<string, object>)tag)["ref"])] = new Dictionary<string, string>
+                    this.relMembers[Convert.ToInt64(((Dictionary<string, object>)member)["ref"])] = new Dictionary<string, string>
                     {
-                        { "role", (String)((Dictionary<string, object>)tag)["role"] }, { "type", "relation" }
+                        { "role", (String)((Dictionary<string, object>)member)["role"] }, { "type", "relation" }
                     };
                 }
             }

@@ -150,7 +150,7 @@ namespace WelraDex
         /// <i>Note: The object is grouped into sets with each of its geometric parts listed as the 3d objects
         /// and the FamilyInstance is a collecting wrapper that holds the set of 3d objects in the load family model.</i>
         /// </summary>
-        /// <param name="data">ImportData</param>
+        /// <param name="importData">ImportData</param>
         protected void BeginImport(ImportData importData)
         {
             //

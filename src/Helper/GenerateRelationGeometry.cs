@@ -6,7 +6,7 @@ namespace WelraDex
 {
     public class GenerateRelationGeometry : GenerateGeometryBase
     {
-        protected Relation ce = null;
+        protected Relation currentRelation = null;
         protected Way way = null;
 
         protected Dictionary<long, Node> nodes = null;
@@ -63,7 +63,7 @@ namespace WelraDex
 
         protected virtual void GetRelationWaysInfo(Relation relation, bool oneLoop = false)
         {
-            ce = relation;
+            currentRelation = relation;
 
             MakeMembersUsable();
 
@@ -86,21 +86,21 @@ namespace WelraDex
 
         protected void MakeMembersUsable()
         {
-            foreach (var memberKeyValue in ce.wayMembers)
+            foreach (var memberKeyValue in currentRelation.wayMembers)
                 ways[memberKeyValue.Key].imported = false;
 
-            foreach (var memberKeyValue in ce.relMembers)
+            foreach (var memberKeyValue in currentRelation.relMembers)
                 relations[memberKeyValue.Key].imported = false;
         }
 
         protected void MakeRelationsMembersUsed()
         {
-            foreach (var memberKeyValue in ce.wayMembers)
+            foreach (var memberKeyValue in currentRelation.wayMembers)
             {
                 ways[memberKeyValue.Key].Created();
             }
 
-            foreach (var memberKeyValue in ce.relMembers)
+            foreach (var memberKeyValue in currentRelation.relMembers)
             {
                 relations[memberKeyValue.Key].Created();
             }
@@ -108,7 +108,7 @@ namespace WelraDex
 
         protected void CreateOuters()
         {
-            ShowSubProgressBar(ce.wayMembers.Keys.Count);
+            ShowSubProgressBar(currentRelation.wayMembers.Keys.Count);
 
             // Attempt to merge ways together for cleaner results
             AttemptToMergeWaysOfRole("outer");
@@ -122,7 +122,7 @@ namespace WelraDex
 
         protected void CreateInners()
         {
-            ShowSubProgressBar(ce.wayMembers.Keys.Count);
+            ShowSubProgressBar(currentRelation.wayMembers.Keys.Count);
 
             // Attempt to merge ways together for cleaner results
             AttemptToMergeWaysOfRole("inner");
@@ -136,11 +136,11 @@ namespace WelraDex
 
         protected void DrawOuterWays()
         {
-            foreach (long memberKey in ce.wayMembers.Keys)
+            foreach (long memberKey in currentRelation.wayMembers.Keys)
             {
                 way = ways[memberKey];
 
-                string role = ce.GetRole(memberKey, "way");
+                string role = currentRelation.GetRole(memberKey, "way");
                 if (role != "outer") { continue; }
 
                 ConstructRoleWay(way, role);
@@ -153,11 +153,11 @@ namespace WelraDex
 
         protected virtual void DrawInnerWays()
         {
-            foreach (long memberKey in ce.wayMembers.Keys)
+            foreach (long memberKey in currentRelation.wayMembers.Keys)
             {
                 way = ways[memberKey];
 
-                string role = ce.GetRole(memberKey, "way");
+                string role = currentRelation.GetRole(memberKey, "way");
                 if (!Constants.BAD_INNER_ROLES.Contains(role) && role != "outer")
                     ConstructRoleWay(way, role);
 
@@ -170,7 +170,7 @@ namespace WelraDex
         protected virtual void ConstructRoleWay(Way way, string role)
         {
             // test for the relation tags and copy to way if way doesn't contain the same tag
-            foreach (var element in ce.tags)
+            foreach (var element in currentRelation.tags)
             {
                 if (way.tags.ContainsKey(element.Key)) { continue; }
 
@@ -185,21 +185,21 @@ namespace WelraDex
 
         protected void LoopRelationsRole(string type)
         {
-            var parentRelation = ce;
+            var parentRelation = currentRelation;
 
             foreach (long memberKey in parentRelation.relMembers.Keys)
             {
-                ce = relations[memberKey];
+                currentRelation = relations[memberKey];
 
                 var role = parentRelation.GetRole(memberKey, "relation");
                 if (Constants.BAD_INNER_ROLES.Contains(role))
                 {
-                    ce.Created();
+                    currentRelation.Created();
                     MakeRelationsMembersUsed();
                     continue; // Ignore route, superrel or any other weird invalid type of relations there are. 
                 }
 
-                if (ce == null) { continue; }
+                if (currentRelation == null) { continue; }
 
                 // Only create inner relations for the outer pass
                 if (type == "outer" && role != "outer") { continue; }
@@ -207,45 +207,45 @@ namespace WelraDex
                 // test for the relation tags and copy to way if relation doesn't contain the same info
                 foreach (var element in parentRelation.tags)
                 {
-                    if (ce.tags.ContainsKey(element.Key)) { continue; }
+                    if (currentRelation.tags.ContainsKey(element.Key)) { continue; }
 
-                    ce.tags.Add(element.Key, element.Value);
+                    currentRelation.tags.Add(element.Key, element.Value);
                 }
 
                 DrawInnerRelation(role);
             }
 
-            ce = parentRelation;
+            currentRelation = parentRelation;
         }
 
         // NOTE: determines if inner relation is outer or inner
         protected void DrawInnerRelation(string role)
         {
             // doesn't draw the imported, custom/unknown relations wont be imported
-            if (!ce.imported)
+            if (!currentRelation.imported)
             {
                 this.DrawRelationRole(role);
             }
         }
 
         /// <summary>
-        /// DrawRelationRole determines the type of relation the parameter <i>ce</i> (class member) is in, and calls the correct overload
+        /// DrawRelationRole determines the type of relation the parameter <i>currentRelation</i> (class member) is in, and calls the correct overload
         /// </summary>
         /// <param name="type">The relation role, possible pass for default type when role isn't inner or outer</param>
         protected void DrawRelationRole(string type = "default")
         {
             var isrelationoutside = Constants.INNER_OUTER.Contains(type);
 
-            this.GetRelationWaysInfo(ce, isrelationoutside);
+            this.GetRelationWaysInfo(currentRelation, isrelationoutside);
 
         }
 
         protected void AttemptToMergeWaysOfRole(string role)
         {
-            foreach (var member in ce.wayMembers.Keys.ToList())
+            foreach (var member in currentRelation.wayMembers.Keys.ToList())
             {
                 if (!ways.Keys.Contains(member)) { continue; }
-                if (ce.GetRole(member, "way") != role) { continue; }
+                if (currentRelation.GetRole(member, "way") != role) { continue; }
 
                 way = ways[member];
 
@@ -271,10 +271,10 @@ namespace WelraDex
             var way_start = way.StartNodeId();
             var way_end = way.LastNodeId();
 
-            foreach (var otherWayKey in ce.wayMembers.Keys)
+            foreach (var otherWayKey in currentRelation.wayMembers.Keys)
             {
                 var otherWay = ways[otherWayKey];
-                if (ce.GetRole(otherWayKey, "way") != role) { continue; }
+                if (currentRelation.GetRole(otherWayKey, "way") != role) { continue; }
                 if (otherWay.IsClosed()) { continue; }
                 if (otherWay == way || otherWay.imported) { continue; }
 
@@ -334,10 +334,10 @@ namespace WelraDex
 
             foreach (var tuple in adds.Values)
             {
-                way = ce.ConnectWays(way, tuple.Item1, tuple.Item2);
+                way = currentRelation.ConnectWays(way, tuple.Item1, tuple.Item2);
 
                 ApplyUniqueWayId(way);
-                ce.AddWay(way, role);
+                currentRelation.AddWay(way, role);
                 ways[way.id] = way;
                 connected_successful = true;
             }

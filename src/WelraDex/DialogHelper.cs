@@ -12,7 +12,7 @@ namespace WelraDex
     {
         protected System.Windows.Window win;
         protected WebBrowser browser;
-        protected UserControl cn;
+        protected UserControl control;
         protected mshtml.HTMLDocument html;
 
         public DialogHelper(UserControl dlg, System.Windows.Window window)
@@ -21,7 +21,7 @@ namespace WelraDex
             win = window;
 
             //the window which serve as the property page 
-            cn = dlg;
+            control = dlg;
 
 
 

@@ -6,7 +6,7 @@ namespace WelraDex
     {
         public HexagonAPI(ImportData importData) : base(importData)
         {
-            SetMapTypeFromLocation();
+            SetMapStyle();
         }
 
         public override int ZoomModifier()
@@ -14,7 +14,7 @@ namespace WelraDex
             return 0;
         }
 
-        public void SetMapTypeFromLocation()
+        public void SetMapStyle()
         {
             mapStyle = "HxGN_Imagery";
         }

@@ -30,8 +30,8 @@ namespace WelraDex
         public override string TileFileName(XYZ point)
         {
             double[] latlng = importData.siteConverter.LatLngFromPoint(point);
-            double lng = latlng[0], lat = latlng[1];
-            string fileName = "MB" + mapStyle + lat + lng + GetZoom() + tileSize;
+            double lat = latlng[0], lng = latlng[1];
+            string fileName = "MB" + mapStyle + lng + lat + GetZoom() + tileSize;
             var extension = ImageFormats[this.mapStyle];
             return Constants.CACHE_DIR + "\\" + MD5Hash(fileName) + "." + extension;
         }

@@ -29,8 +29,8 @@ namespace WelraDex
         public override string TileFileName(XYZ point)
         {
             double[] latlng = importData.siteConverter.LatLngFromPoint(point);
-            double lng = latlng[0], lat = latlng[1];
-            string fileName = importData.source.ToString() + mapStyle + lat + lng + GetZoom() + tileSize;
+            double lat = latlng[0], lng = latlng[1];
+            string fileName = importData.source.ToString() + mapStyle + lng + lat + GetZoom() + tileSize;
             return Constants.CACHE_DIR + "\\" + GF.MD5Hash(fileName) + "." + ImageFormat;
         }
 
@@ -38,24 +38,24 @@ namespace WelraDex
         {
             double lat1, lng1, lat2, lng2;
 
-            var outExtent = new XYZ(sizeInternal, 0, 0);
-            var inExtent = new XYZ(0, sizeInternal, 0);
+            var xExtent = new XYZ(sizeInternal, 0, 0);
+            var yExtent = new XYZ(0, sizeInternal, 0);
 
-            var SW = centerPoint.Subtract(outExtent.Divide(2.0).Add(inExtent.Divide(2.0)));
-            var EN = centerPoint.Add(outExtent.Divide(2.0).Add(inExtent.Divide(2.0)));
+            var SW = centerPoint.Subtract(xExtent.Divide(2.0).Add(yExtent.Divide(2.0)));
+            var EN = centerPoint.Add(xExtent.Divide(2.0).Add(yExtent.Divide(2.0)));
 
             var cvt = importData.siteConverter;
             var ll = cvt.LatLngFromPoint(SW);
-            lat1 = ll[1];
-            lng1 = ll[0];
+            lng1 = ll[1];
+            lat1 = ll[0];
             ll = cvt.LatLngFromPoint(EN);
-            lat2 = ll[1];
-            lng2 = ll[0];
+            lng2 = ll[1];
+            lat2 = ll[0];
 
-            return lat1.ToString(CultureInfo.InvariantCulture) + ","
-                + lng1.ToString(CultureInfo.InvariantCulture) + ","
-                + lat2.ToString(CultureInfo.InvariantCulture) + ","
-                + lng2.ToString(CultureInfo.InvariantCulture);
+            return lng1.ToString(CultureInfo.InvariantCulture) + ","
+                + lat1.ToString(CultureInfo.InvariantCulture) + ","
+                + lng2.ToString(CultureInfo.InvariantCulture) + ","
+                + lat2.ToString(CultureInfo.InvariantCulture);
         }
     }
 

@@ -12,21 +12,21 @@ namespace WelraDex
     public partial class RemoteJS : UserControl
     {
         System.Windows.Window win;
-        RemoteJSScriptingHelper remoteJS;
+        RemoteJSScriptingHelper scriptingHelper;
 
-        public RemoteJS(Document doc, System.Windows.Window win, UIApplication uiApp, List<double[]> latlongPoints, List<XYZ> gridPoints, CesiumTerrain baseClass)
+        public RemoteJS(Document doc, System.Windows.Window win, UIApplication uiApp, List<double[]> latlongPoints, List<XYZ> gridPoints, CesiumTerrain terrain)
         {
             InitializeComponent();
             this.win = win;
-            remoteJS = new RemoteJSScriptingHelper(this, doc, win, gridPoints, latlongPoints, baseClass);
-            Browser.ObjectForScripting = remoteJS;
+            scriptingHelper = new RemoteJSScriptingHelper(this, doc, win, gridPoints, latlongPoints, terrain);
+            Browser.ObjectForScripting = scriptingHelper;
             Browser.Navigate("https://terrain.example/revit/html/terrain.html?program=revit");
             win.Closing += WindowClosing;
         }
 
         private void WindowClosing(object sender, CancelEventArgs e)
         {
-            if (remoteJS.hide)
+            if (scriptingHelper.hide)
             {
                 win.Hide();
                 e.Cancel = true;

@@ -22,7 +22,7 @@ namespace WelraDex
         CesiumTerrain instance;
         public bool hide = false;
 
-        public RemoteJSScriptingHelper(RemoteJS dlg, Document document, Window window, List<XYZ> gridPoints, List<double[]> latlongPoints, CesiumTerrain baseClass) : base(dlg, window)
+        public RemoteJSScriptingHelper(RemoteJS dlg, Document document, Window window, List<XYZ> gridPoints, List<double[]> latlongPoints, CesiumTerrain terrain) : base(dlg, window)
         {
             doc = document;
             site = doc.SiteLocation;
@@ -31,7 +31,7 @@ namespace WelraDex
             browser = dlg.Browser;
             this.gridPoints = gridPoints;
             this.latlongPoints = latlongPoints;
-            instance = baseClass;
+            instance = terrain;
         }
 
         /* Called by terrain.js once the heights have been retrieved.
@@ -64,7 +64,7 @@ namespace WelraDex
 
                 html = ((HTMLDocument)browser.Document);
 
-                List<double> ys = JsonConvert.DeserializeObject<List<double>>((string)html.getElementById("terrainHeights").getAttribute("value"));
+                List<double> heights = JsonConvert.DeserializeObject<List<double>>((string)html.getElementById("terrainHeights").getAttribute("value"));
 
                 double min_ff = 0;
                 List<XYZ> newPoints = new List<XYZ>();
@@ -72,7 +72,7 @@ namespace WelraDex
                 for (int i = 1; i < gridPoints.Count; ++i)
                 {
                     XYZ pOld = gridPoints[i];
-                    newPoints.Add(new XYZ(pOld.X, pOld.Y, ys[i].ToInternalUnits(UnitTypeId.Meters) - min_ff));
+                    newPoints.Add(new XYZ(pOld.X, pOld.Y, heights[i].ToInternalUnits(UnitTypeId.Meters) - min_ff));
                 }
                 instance.importData.topo.CreateTerrain(newPoints);
             }

@@ -254,8 +254,8 @@ namespace WelraDex
             XYZ min = importData.minBounds;
             XYZ max = importData.maxBounds;
 
-            XYZ tile = xSide ? new XYZ(max.X, min.Y, min.Z) : new XYZ(min.X, max.Y, min.Z);
-            return importData.minBounds.DistanceTo(tile);
+            XYZ corner = xSide ? new XYZ(max.X, min.Y, min.Z) : new XYZ(min.X, max.Y, min.Z);
+            return importData.minBounds.DistanceTo(corner);
         }
 
         protected int CalcTilesXorY(bool xSide)

@@ -272,13 +272,13 @@ namespace WelraDex
                 }
 
                 // load all family documents into the active document
-                IList<Family> loadedFamilyDocuments = new List<Family>();
+                IList<Family> loadedFamilies = new List<Family>();
                 foreach (Document famDoc in FamilyDocuments)
                 {
                     Family family = famDoc.LoadFamily(document);
                     // close the familyDocument                    
                     famDoc.Close(false);
-                    loadedFamilyDocuments.Add(family);
+                    loadedFamilies.Add(family);
                 }
 
                 // Create FamilyInstance for each loaded family document
@@ -287,21 +287,21 @@ namespace WelraDex
                     transaction.Start();
                     
                     // create new family instances
-                    List<Autodesk.Revit.Creation.FamilyInstanceCreationData> familyTypes = 
+                    List<Autodesk.Revit.Creation.FamilyInstanceCreationData> instanceCreationData = 
                         new List<Autodesk.Revit.Creation.FamilyInstanceCreationData>();
 
-                    foreach (Family family in loadedFamilyDocuments)
+                    foreach (Family family in loadedFamilies)
                     {
                         // Get the FamilySymbol of the family
                         FamilySymbol familySymbol = document.GetElement(family.GetFamilySymbolIds().First()) as FamilySymbol;
                         // activate the symbol
                         familySymbol.Activate();
                         // prepare NewFamilyInstance object for creation
-                        familyTypes.Add(new Autodesk.Revit.Creation.FamilyInstanceCreationData(XYZ.Zero, familySymbol, StructuralType.UnknownFraming));
+                        instanceCreationData.Add(new Autodesk.Revit.Creation.FamilyInstanceCreationData(XYZ.Zero, familySymbol, StructuralType.UnknownFraming));
                     }
 
                     // create new Family Instances from the List<FamilyInstanceCreationData> declared above.
-                    ICollection<ElementId> familyElements = document.FamilyCreate.NewFamilyInstances2(familyTypes);
+                    ICollection<ElementId> familyElements = document.FamilyCreate.NewFamilyInstances2(instanceCreationData);
                     OnPostFamilyCombine?.Invoke(this, new FamilyCombineEventArgs(document, familyElements));
 
                     transaction.Commit();

@@ -83,14 +83,14 @@ namespace WelraDex
         protected virtual CurveArray GetRoofProfile(Vector2d pt1, Vector2d pt2)
         {
 
-            XYZ x = new XYZ(pt1.X, pt1.Y, baseHeight);
-            XYZ y = new XYZ(pt2.X, pt2.Y, baseHeight);
-            XYZ z = new XYZ((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2, peakHeight);
+            XYZ p1 = new XYZ(pt1.X, pt1.Y, baseHeight);
+            XYZ p2 = new XYZ(pt2.X, pt2.Y, baseHeight);
+            XYZ pm = new XYZ((pt1.X + pt2.X) / 2, (pt1.Y + pt2.Y) / 2, peakHeight);
 
             CurveArray roofProfile = new CurveArray();
-            roofProfile.Append(Line.CreateBound(x, z));
-            roofProfile.Append(Line.CreateBound(z, y));
-            roofProfile.Append(Line.CreateBound(y, x));
+            roofProfile.Append(Line.CreateBound(p1, pm));
+            roofProfile.Append(Line.CreateBound(pm, p2));
+            roofProfile.Append(Line.CreateBound(p2, p1));
             return roofProfile;
         }
 

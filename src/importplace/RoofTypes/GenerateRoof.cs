@@ -86,12 +86,12 @@ namespace WelraDex
 
         protected void ApplyMaterial()
         {
-            Color uiColor = (way.data.RoofColor);
+            Color roofColor = (way.data.RoofColor);
             Material mat = null;
-            if (uiColor != null)
+            if (roofColor != null)
             {
-                string hex = uiColor.Red.ToString() + uiColor.Green.ToString() + uiColor.Blue.ToString();
-                mat = GF.CreateMaterial(FM.GetFamilyDocument(), "PM Building Roof Material " + hex, uiColor);
+                string hex = roofColor.Red.ToString() + roofColor.Green.ToString() + roofColor.Blue.ToString();
+                mat = GF.CreateMaterial(FM.GetFamilyDocument(), "PM Building Roof Material " + hex, roofColor);
             }
             else
                 mat = way.material;

@@ -25,7 +25,7 @@ namespace WelraDex
 
         protected override void ExtraInitialize()
         {
-            node = (TreeNodeData)cd;
+            node = (TreeNodeData)currentNode;
         }
 
         protected override void ExtraInstanceSettings(FamilyInstance instance)

@@ -37,10 +37,10 @@ namespace WelraDex
                 }
             if (coastlines.Count == 0)
                 return;
-            var test = new GenerateTrimmedAreas(importData).GetTrimmedCoast(coastlines);
+            var trimmedCoast = new GenerateTrimmedAreas(importData).GetTrimmedCoast(coastlines);
 
-            WaterWayData way2 = (WaterWayData)coastlines[0];
-            GenerateFacesAndHoles(test.Key, test.Value, way2.data);
+            WaterWayData firstCoastline = (WaterWayData)coastlines[0];
+            GenerateFacesAndHoles(trimmedCoast.Key, trimmedCoast.Value, firstCoastline.data);
         }
 
         protected void GenerateFacesAndHoles(IList<CurveArray> faces, IList<CurveArray> holes, WaterData data)

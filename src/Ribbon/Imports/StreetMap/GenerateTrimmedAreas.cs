@@ -6,7 +6,7 @@ namespace WelraDex
 {
     class GenerateTrimmedAreas
     {
-        private int r = 8; // number of digits after decimal place for rounding functions
+        private int roundingDigits = 8; // number of digits after decimal place for rounding functions
 
         private double bbMinX, bbMinY, bbMaxX, bbMaxY;
 
@@ -34,9 +34,9 @@ namespace WelraDex
             nodes = importData.nodes;
         }
 
-        public KeyValuePair<IList<CurveArray>, IList<CurveArray>> GetTrimmedCoast(List<Way> curves)
+        public KeyValuePair<IList<CurveArray>, IList<CurveArray>> GetTrimmedCoast(List<Way> ways)
         {
-            waysList = curves;
+            waysList = ways;
             faces = new List<CurveArray>();
             holes = new List<CurveArray>();
 
@@ -303,32 +303,32 @@ namespace WelraDex
 
         private bool DoubleEqual(double v1, double v2)
         {
-            return Math.Round(v1, r) == Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) == Math.Round(v2, roundingDigits);
         }
 
         private bool DoubleNotEqual(double v1, double v2)
         {
-            return Math.Round(v1, r) != Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) != Math.Round(v2, roundingDigits);
         }
 
         private bool DoubleLess(double v1, double v2)
         {
-            return Math.Round(v1, r) < Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) < Math.Round(v2, roundingDigits);
         }
 
         private bool DoubleGreater(double v1, double v2)
         {
-            return Math.Round(v1, r) > Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) > Math.Round(v2, roundingDigits);
         }
 
         private bool DoubleLessEqual(double v1, double v2)
         {
-            return Math.Round(v1, r) <= Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) <= Math.Round(v2, roundingDigits);
         }
 
         private bool DoubleGreaterEqual(double v1, double v2)
         {
-            return Math.Round(v1, r) >= Math.Round(v2, r);
+            return Math.Round(v1, roundingDigits) >= Math.Round(v2, roundingDigits);
         }
     }
 }

@@ -38,10 +38,10 @@ namespace WelraDex
 
         protected override double[] Get2DWayDimensions(Way way)
         {
-            double[] bounds2D = new double[2];
-            bounds2D[0] = ((PathWayData)way).data.Height;
-            bounds2D[1] = ((PathWayData)way).data.Width;
-            return bounds2D;
+            double[] heightWidth = new double[2];
+            heightWidth[0] = ((PathWayData)way).data.Height;
+            heightWidth[1] = ((PathWayData)way).data.Width;
+            return heightWidth;
         }
 
         protected override void InitalizeParams(Document familyDocument)
