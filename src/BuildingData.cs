@@ -29,7 +29,7 @@ namespace WelraDex
 
         public Vector2d DirectionVector()
         {
-            double roofDirRad = this.RoofDirection * Math.PI / 180;
+            double roofDirRad = this.RoofDirection * Constants.RADIAN_DEGREE;
             return new Vector2d(Math.Sin(roofDirRad), Math.Cos(roofDirRad));
         }
 
