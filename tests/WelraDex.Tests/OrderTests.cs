@@ -48,8 +48,8 @@ namespace WelraDex.Tests
         }
 
         /// <summary>
-        /// Fails with the first commit's VerifyToken: JWT 6.1.0's DecodeToObject(token) only decodes the payload,
-        /// it neither checks the signature nor the expiry, so any well-formed token is taken.
+        /// JWT 6.1.0's DecodeToObject(token) only decodes the payload: it checks neither the signature nor the expiry,
+        /// so VerifyToken must refuse a well-formed token that the service did not sign.
         /// </summary>
         [Fact]
         public void ResponseFreeImport_TokenNotSignedByTheServiceIsInvalid()

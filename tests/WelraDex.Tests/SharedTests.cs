@@ -11,7 +11,7 @@ using Xunit;
 namespace WelraDex.Tests
 {
     /// <summary>
-    /// The pieces every import uses (issue 4): LocationConverter, StorageEntity and the settings' defaults.
+    /// The pieces every import uses: LocationConverter, StorageEntity and the settings' defaults.
     /// </summary>
     public class SharedTests
     {

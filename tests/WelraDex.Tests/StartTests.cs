@@ -9,7 +9,7 @@ using Xunit;
 namespace WelraDex.Tests
 {
     /// <summary>
-    /// The add-in's start (issue 3): App.OnStartup as Revit calls it, on the stand-in ribbon.
+    /// The add-in's start: App.OnStartup as Revit calls it, on the stand-in ribbon.
     /// </summary>
     public class StartTests
     {
