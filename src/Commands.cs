@@ -8,7 +8,7 @@ using Autodesk.Revit.Exceptions;
 namespace WelraDex
 {
     #region Buildings
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportBuildings : LicensedCommand 
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -30,7 +30,7 @@ namespace WelraDex
     #endregion
 
     #region Imagery
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportImagery : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -44,7 +44,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImagerySettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -66,7 +66,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class PathsSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -78,7 +78,7 @@ namespace WelraDex
     #endregion
 
     #region Rails
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportRails : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -88,7 +88,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class RailsSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -100,7 +100,7 @@ namespace WelraDex
     #endregion
 
     #region Roads
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportRoads : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -110,7 +110,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class RoadsSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -123,7 +123,7 @@ namespace WelraDex
     #endregion
 
     #region Terrain
-    [Regeneration((RegenerationOption.Manual)), Transaction((TransactionMode.Manual))]
+    [Regeneration(RegenerationOption.Manual), Transaction(TransactionMode.Manual)]
     public class ImportTerrain : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -133,7 +133,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class TerrainSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -145,7 +145,7 @@ namespace WelraDex
     #endregion
 
     #region Trees
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportTrees : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -156,7 +156,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class TreesSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -168,7 +168,7 @@ namespace WelraDex
     #endregion
 
     #region Water
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportWater : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -178,7 +178,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class WaterSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -190,7 +190,7 @@ namespace WelraDex
     #endregion
 
     #region SmartSite
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class ImportSmartSite : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
@@ -200,7 +200,7 @@ namespace WelraDex
         }
     }
 
-    [Transaction((TransactionMode.Manual))]
+    [Transaction(TransactionMode.Manual)]
     public class SmartSiteSettings : LicensedCommand
     {
         protected override Result OnExecute(ExternalCommandData cmd, ref string message, ElementSet elements)
