@@ -138,9 +138,8 @@ namespace WelraDex
         protected string UniqueFamilyName(Document doc, string strFamilyName, int number = 0)
         {
             var strTry = number != 0 ? strFamilyName+number.ToString() : strFamilyName;
-            int count = 0;
             var families = new FilteredElementCollector(doc).OfClass(typeof(Family));
-            count = families.Count(e => e.Name.Equals(strTry));
+            int count = families.Count(e => e.Name.Equals(strTry));
             return count == 0 ? strTry : UniqueFamilyName(doc, strFamilyName, number + 1);
         }
 
