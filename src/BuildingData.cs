@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using WelraDex.Efalg5GeometrischeAlgo;
 
@@ -110,7 +111,7 @@ namespace WelraDex
                                             if (roofAngleMatch.Success)
                                             {
                                                 double roofAngle;
-                                                this.RoofAngle = Double.TryParse(tag.Value.ToString(), out roofAngle) ? roofAngle : 0.0;
+                                                this.RoofAngle = Double.TryParse(tag.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out roofAngle) ? roofAngle : 0.0;
                                             }
                                             else
                                             {
@@ -118,7 +119,7 @@ namespace WelraDex
                                                 if (roofDirectionMatch.Success)
                                                 {
                                                     double roofDirection;
-                                                    this.RoofDirection = Double.TryParse(tag.Value.ToString(), out roofDirection) ? roofDirection : 0.0;
+                                                    this.RoofDirection = Double.TryParse(tag.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out roofDirection) ? roofDirection : 0.0;
                                                 }
                                             }
                                         }
@@ -134,7 +135,7 @@ namespace WelraDex
                         if (levelMatch.Success)
                         {
                             double floors;
-                            if (Double.TryParse(tag.Value.ToString(), out floors))
+                            if (Double.TryParse(tag.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out floors))
                                 this.Floors = floors;
                         }
 
@@ -179,7 +180,7 @@ namespace WelraDex
             }
 
             string building = tags.ContainsKey("building") ? tags["building"].ToString() : "";
-            double min_level = tags.ContainsKey("building:min_level") ? Convert.ToDouble(tags["building:min_level"]) : 0;
+            double min_level = tags.ContainsKey("building:min_level") && Double.TryParse(tags["building:min_level"].ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double level) ? level : 0;
             if (tags.ContainsKey("min_height"))
                 MinHeight = tags["min_height"].ToString().FromDisplayUnits(UnitTypeId.Meters);
             else if (min_level != 0)

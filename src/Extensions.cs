@@ -312,7 +312,7 @@ namespace WelraDex
 
             public static async Task<HttpResponseMessage> GetAsync(string url)
             {
-                await Semaphore.WaitAsync();
+                await Semaphore.WaitAsync().ConfigureAwait(false);
                 try
                 {
                     return await Client.GetAsync(url).ConfigureAwait(false);
@@ -356,6 +356,7 @@ namespace WelraDex
             {
                 var result = response.Content.ReadAsStringAsync().Result;
                 dynamic parsedResults = GF.JsonParse(result);
+                if (parsedResults is bool) return;
                 var url = (string) parsedResults["info_url"];
 
                 if (url != "" && IsWebUrl(url))

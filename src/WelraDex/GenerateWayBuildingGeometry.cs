@@ -48,7 +48,7 @@ namespace WelraDex
             if (!Properties.Buildings.Default.importMat || color == null)
                 return null;
 
-            string hex = color.Red.ToString() + color.Green.ToString() + color.Blue.ToString();
+            string hex = color.Red.ToString("X2") + color.Green.ToString("X2") + color.Blue.ToString("X2");
             return GF.CreateMaterial(familyDocument, "PM Building Material " + hex, color);
         }
 

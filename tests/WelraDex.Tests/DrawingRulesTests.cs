@@ -42,6 +42,7 @@ namespace WelraDex.Tests
             var settings = Properties.Buildings.Default;
             double level = settings.LevelHeight;
             bool rand = settings.randHeight, disRoof = settings.disRoof, show3d = settings.buildings3d;
+            CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
                 settings.randHeight = false;
@@ -67,6 +68,14 @@ namespace WelraDex.Tests
                 var minLevel = new BuildingData(Tags("building:levels", "5", "building:min_level", "2"));
                 Assert.Equal(2 * level, minLevel.MinHeight, 6);
                 Assert.Equal(3 * level, minLevel.Height, 6);
+
+                // a min_level that is no number counts as none; tag values are read with a dot decimal in any culture
+                Assert.Equal(0, new BuildingData(Tags("building:levels", "5", "building:min_level", "two")).MinHeight, 6);
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var decimals = new BuildingData(Tags("building:levels", "4.5", "building:min_level", "1.5"));
+                Assert.Equal(1.5 * level, decimals.MinHeight, 6);
+                Assert.Equal(3 * level, decimals.Height, 6);
+                CultureInfo.CurrentCulture = culture;
 
                 // a roof on pillars: only its top 3.6576 m stand
                 var canopy = new BuildingData(Tags("building", "roof", "height", "6"));
@@ -96,6 +105,7 @@ namespace WelraDex.Tests
                 settings.randHeight = rand;
                 settings.disRoof = disRoof;
                 settings.buildings3d = show3d;
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
@@ -207,6 +217,11 @@ namespace WelraDex.Tests
             FM.Initialize(app, 1);
             try
             {
+                // a family document that holds no object is closed on commit
+                FM.GetFamilyDocument();
+                FM.Commit();
+                Assert.Equal(new[] { project }, app.Documents.Cast<Document>());
+
                 // the third object is past a maximum of 1: it starts a new document, which is kept
                 Document first = FM.GetFamilyDocument(true);
                 FM.GetFamilyDocument(true);
@@ -375,6 +390,34 @@ namespace WelraDex.Tests
                     Assert.All(wedge.Where(p => Math.Abs(p.Z - top) < Tol), p => Assert.Equal(10, p.Y, 6));
                     GeomCombination combination = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(GeomCombination)).Cast<GeomCombination>());
                     Assert.Equal(new Element[] { solid, cut }, combination.AllMembers.Cast<Element>());
+                }
+            }
+            finally
+            {
+                FM.Abort();
+            }
+        }
+
+        [Fact]
+        public void GenerateRoof_EachRoofColourGetsAMaterialOfThatColour()
+        {
+            ImportData data = TestSite.Create(DataProvider.Create(ImportType.Buildings, "OSM"));
+            var footprint = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0), new XYZ(0, 0, 0) };
+
+            FM.Initialize(data.uiApp.Application);
+            try
+            {
+                // red, green and blue 1, 123, 45 and 11, 23, 45 read alike when their decimals are run together
+                foreach (string colour in new[] { "#017B2D", "#0B172D" })
+                {
+                    var way = new BuildingWayData(new Dictionary<string, object>
+                    {
+                        { "id", 1 }, { "nodes", new object[] { 1, 2, 3, 4, 1 } },
+                        { "tags", Tags("building", "yes", "roof:shape", "gabled", "roof:colour", colour) }
+                    });
+                    var roof = (Element)GenerateRoof.Create(data, 12, 4, footprint, way).MakeRoof();
+                    var material = (Material)roof.Document.GetElement(roof.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM).AsElementId());
+                    Assert.Equal(way.data.RoofColor.Red, material.Color.Red);
                 }
             }
             finally

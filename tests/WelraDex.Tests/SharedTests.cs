@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -11,7 +14,7 @@ using Xunit;
 namespace WelraDex.Tests
 {
     /// <summary>
-    /// The pieces every import uses: LocationConverter, StorageEntity and the settings' defaults.
+    /// The pieces every import uses: LocationConverter, the data requests, StorageEntity and the settings' defaults.
     /// </summary>
     public class SharedTests
     {
@@ -51,6 +54,36 @@ namespace WelraDex.Tests
             {
                 uiApplication.SetValue(null, before);
             }
+        }
+
+        /// <summary>A thread's context, such as a dialog's, that runs nothing posted to it while the thread waits.</summary>
+        private class WaitingContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+            }
+        }
+
+        [Fact]
+        public void DataResponse_FromAWaitingThreadReturnsOnceTheRequestsBeforeItEnd()
+        {
+            // all five requests at a time taken by ones that hang until the server goes
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            string url = "http://localhost:" + ((IPEndPoint)server.LocalEndpoint).Port + "/";
+            for (int i = 0; i < 5; i++)
+                GF.DataResponseAsync(url);
+
+            var request = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WaitingContext());
+                try { GF.DataResponse(url); } catch (AggregateException) { }
+            });
+            request.Start();
+            while (request.ThreadState != ThreadState.WaitSleepJoin)
+                Thread.Sleep(10);
+            server.Stop();
+            Assert.True(request.Join(TimeSpan.FromSeconds(20)));
         }
 
         [Fact]

@@ -318,9 +318,12 @@ namespace WelraDex
                                 Logger.Log(e, Logger.Type.DEBUG);
                             }
 
-                            var subelementLoop = new List<CurveLoop> { GetTileLoop() };
-                            TopoElement subregion = topo.CreateSubElement(subelementLoop);
-                            ApplyImageToTopo(subregion, localImg);
+                            if (downloadResult.Success)
+                            {
+                                var subelementLoop = new List<CurveLoop> { GetTileLoop() };
+                                TopoElement subregion = topo.CreateSubElement(subelementLoop);
+                                ApplyImageToTopo(subregion, localImg);
+                            }
                             currentPoint = currentPoint.Add(XTileVector);
 
                             ProgressHelper.Increment(ProgressBar.Preference.Main);

@@ -90,7 +90,7 @@ namespace WelraDex
             Material mat = null;
             if (roofColor != null)
             {
-                string hex = roofColor.Red.ToString() + roofColor.Green.ToString() + roofColor.Blue.ToString();
+                string hex = roofColor.Red.ToString("X2") + roofColor.Green.ToString("X2") + roofColor.Blue.ToString("X2");
                 mat = GF.CreateMaterial(FM.GetFamilyDocument(), "PM Building Roof Material " + hex, roofColor);
             }
             else
