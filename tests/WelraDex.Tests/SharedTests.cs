@@ -78,9 +78,9 @@ namespace WelraDex.Tests
             {
                 SynchronizationContext.SetSynchronizationContext(new WaitingContext());
                 try { GF.DataResponse(url); } catch (AggregateException) { }
-            });
+            }) { IsBackground = true };
             request.Start();
-            while (request.ThreadState != ThreadState.WaitSleepJoin)
+            while ((request.ThreadState & ThreadState.WaitSleepJoin) == 0)
                 Thread.Sleep(10);
             server.Stop();
             Assert.True(request.Join(TimeSpan.FromSeconds(20)));
